@@ -24,7 +24,61 @@ public class MainController : MonoBehaviour
     [SerializeField]
     GameObject tutorialFinger1;                                                             // 메인 화면 튜토리얼1
 
+    [SerializeField]
+    ListController listController;                                                          // 스테이지 리스트 화면
+
+    [SerializeField]
+    LoadingObj loadingObj;                                                                  // 로딩 화면
+
+    [SerializeField]
+    GameObject ratePopupObj;                                                                // 평점 팝업 (처음엔 꺼져 있음)
+
     DataBase.Level curSelectedLevel = DataBase.Level.None;                                  // 현재 선택된 level 상황을 정보로 가짐
+
+    void Start()
+    {
+        SoundManager.GetInstance.playBGM(SoundManager.GetInstance.bgm_List);
+        loadingObj.CloseLoadingImg();
+
+        DataBase.GetInstance.popupOffDelegate = null;
+        DataBase.GetInstance.backButtonDelegate = this.BackButtonEvent;
+
+        // 첫 클리어 후 돌아왔으면 평점 팝업 (OpenListScene 이 gameClear 를 지우기 전에 확인)
+        bool ratePopupOn = DataBase.GetInstance.gameClear && !PlayerPrefs.HasKey("RatePopupOn");
+
+        // 스테이지에서 돌아왔으면 그 챕터 리스트, 아니면 메뉴
+        if (DataBase.GetInstance.currentStage != string.Empty)
+        {
+            listController.OpenListScene(DataBase.GetInstance.currentChapter);
+        }
+        else
+        {
+            OpenMainScene();
+        }
+
+        if (ratePopupOn)
+        {
+            ratePopupObj.SetActive(true);
+        }
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            DataBase.GetInstance.BackButtonClick(true);
+        }
+    }
+
+    // 뒤로가기: 리스트 화면이면 메뉴로
+    void BackButtonEvent()
+    {
+        if (!menuRect.gameObject.activeSelf)
+        {
+            listController.CloseListScene();
+            OpenMainScene();
+        }
+    }
 
     public void SelectedListBtnImageSetting(int selectedLevelNum) {
 
