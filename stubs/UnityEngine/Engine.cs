@@ -37,7 +37,7 @@ namespace UnityEngine
             loading = false;
             FrameCount = 0;
             Time.Reset();
-            Application.systemLanguage = SystemLanguage.English;
+            Application.systemLanguage = Application.OsLanguage();
             Input.Reset();
             PlayerPrefs.DeleteAll();
             DG.Tweening.DOTween.Clear();

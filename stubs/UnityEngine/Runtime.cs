@@ -100,11 +100,27 @@ namespace UnityEngine
     public static class Application
     {
         public static string dataPath = "src";
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static SystemLanguage systemLanguage = OsLanguage();
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+
+        // the machine's language (LANG), as a device reports its own
+        internal static SystemLanguage OsLanguage()
+        {
+            switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+            {
+                case "ko": return SystemLanguage.Korean;
+                case "ja": return SystemLanguage.Japanese;
+                case "de": return SystemLanguage.German;
+                case "fr": return SystemLanguage.French;
+                case "es": return SystemLanguage.Spanish;
+                case "ru": return SystemLanguage.Russian;
+                case "zh": return SystemLanguage.Chinese;
+                default: return SystemLanguage.English;
+            }
+        }
     }
 
     public static class Debug
