@@ -14,10 +14,7 @@ namespace LineArtPlayer
         {
             Managers.Build();
 
-            GameObject cameraObj = Kit.Obj("Main Camera");
-            cameraObj.tag = "MainCamera";
-            cameraObj.transform.position = new Vector3(0f, 0f, -10f);
-            Camera camera = Kit.Add<Camera>(cameraObj, "orthographicSize", 100f);
+            Camera camera = Kit.Camera(100f);
 
             Kit.Obj("FingersScript").AddComponent<FingersScript>();
 

@@ -13,12 +13,7 @@ namespace LineArtPlayer
         {
             Managers.Build();
 
-            GameObject camObj = Kit.Obj("MainCamera");
-            camObj.tag = "MainCamera";
-            camObj.transform.localPosition = new Vector3(0f, 0f, -10f);
-            Camera cam = camObj.AddComponent<Camera>();
-            cam.orthographic = true;
-            cam.orthographicSize = 150f;
+            Camera cam = Kit.Camera(150f);
 
             Kit.Obj("FingersScript").AddComponent<FingersScript>();
 

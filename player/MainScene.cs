@@ -16,10 +16,7 @@ namespace LineArtPlayer
         {
             Managers.Build();
 
-            GameObject camera = Kit.Obj("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>();
+            Kit.Camera(5f);
 
             // the list's background picture, faded out when a stage opens
             SpriteRenderer listBackGround = Kit.Obj("ListBackGround").AddComponent<SpriteRenderer>();
