@@ -13,7 +13,13 @@ public class MainTests
 {
     private static bool Shown(string name) { return Host.Find(name).activeInHierarchy; }
 
-    private static string TextOf(string name) { return Host.Find(name).GetComponentInChildren<Text>().text; }
+    private static string TextOf(string name)
+    {
+        GameObject go = Host.Find(name);
+        Text text = go.GetComponent<Text>();
+        foreach (Transform child in go.transform) text = text ?? child.GetComponent<Text>();
+        return text.text;
+    }
 
     private static Vector2 At(string name) { return ((RectTransform)Host.Find(name).transform).anchoredPosition; }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public float nearClipPlane = 0.3f;
 
         // the first enabled camera tagged MainCamera
         public static Camera main
@@ -44,7 +42,7 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), Vector3.forward);
+            return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0.3f)), Vector3.forward);
         }
     }
 
@@ -133,11 +131,8 @@ namespace UnityEngine
         public bool loop;
         public readonly List<KeyValuePair<AudioClip, float>> Played = new List<KeyValuePair<AudioClip, float>>();
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
             Played.Add(new KeyValuePair<AudioClip, float>(clip, volume));
         }
 

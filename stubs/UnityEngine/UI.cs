@@ -56,7 +56,6 @@ namespace UnityEngine.Events
         private List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         // removes the listeners added from code, not the ones wired in the scene (as Unity does)
         public void RemoveAllListeners() { listeners.Clear(); }
 
