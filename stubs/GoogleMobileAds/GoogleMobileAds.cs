@@ -2,7 +2,7 @@
 // No ad is ever fetched or drawn: LoadAd reports "loaded" at once (OnAdLoaded, synchronously),
 // a reward video's Show runs opening, started, rewarded and closed in that order, and banner,
 // interstitial and native ads print through Debug.Log what they show, hide or destroy ("[Ads] ...").
-// Only the members that src/ (GPGSMng.cs) uses, plus IsShown on banner/native views for the host.
+// Only the members that src/ (GPGSMng.cs) uses.
 using System;
 using UnityEngine;
 
@@ -66,12 +66,16 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    public class BannerView
+    // What the ads here share: the unit id, the events GPGSMng subscribes to, and a printed line for each thing done.
+    public abstract class Ad
     {
-        private string adUnitId;
+        private readonly string kind;
+        protected string adUnitId;
+        protected bool loaded;
 
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position)
+        protected Ad(string kind, string adUnitId)
         {
+            this.kind = kind;
             this.adUnitId = adUnitId;
         }
 
@@ -81,99 +85,71 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        // Host-only (not in the real SDK): whether the banner is on screen now.
-        public bool IsShown { get; private set; }
-
-        public void LoadAd(AdRequest request)
+        protected void Print(string what)
         {
-            IsShown = true;
-            Debug.Log("[Ads] banner shown (" + adUnitId + ")");
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
+            Debug.Log("[Ads] " + kind + " " + what + " (" + adUnitId + ")");
         }
 
-        public void Show()
+        // Loading always succeeds at once.
+        protected void Load(string what)
         {
-            IsShown = true;
-            Debug.Log("[Ads] banner shown (" + adUnitId + ")");
+            loaded = true;
+            Print(what);
+            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
         }
 
-        public void Hide()
+        protected void Raise(bool opening)
         {
-            IsShown = false;
-            Debug.Log("[Ads] banner hidden (" + adUnitId + ")");
+            EventHandler<EventArgs> handler = opening ? OnAdOpening : OnAdClosed;
+            if (handler != null) handler(this, EventArgs.Empty);
         }
 
         public void Destroy()
         {
-            IsShown = false;
-            Debug.Log("[Ads] banner destroyed (" + adUnitId + ")");
+            loaded = false;
+            Print("destroyed");
         }
     }
 
-    public class InterstitialAd
+    public class BannerView : Ad
     {
-        private string adUnitId;
-        private bool loaded;
-
-        public InterstitialAd(string adUnitId)
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) : base("banner", adUnitId)
         {
-            this.adUnitId = adUnitId;
         }
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdClosed;
+        // A loaded banner is on screen.
+        public void LoadAd(AdRequest request) { Load("shown"); }
+    }
 
-        public void LoadAd(AdRequest request)
+    public class InterstitialAd : Ad
+    {
+        public InterstitialAd(string adUnitId) : base("interstitial", adUnitId)
         {
-            loaded = true;
-            Debug.Log("[Ads] interstitial loaded (" + adUnitId + ")");
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
         }
 
-        public bool IsLoaded()
-        {
-            return loaded;
-        }
+        public void LoadAd(AdRequest request) { Load("loaded"); }
+        public bool IsLoaded() { return loaded; }
 
         // Shows the ad (it is used up) and closes it at once.
         public void Show()
         {
             if (!loaded)
             {
-                Debug.Log("[Ads] interstitial not shown: not loaded (" + adUnitId + ")");
+                Print("not shown: not loaded");
                 return;
             }
             loaded = false;
-            Debug.Log("[Ads] interstitial shown (" + adUnitId + ")");
-            if (OnAdClosed != null)
-            {
-                OnAdClosed(this, EventArgs.Empty);
-            }
-        }
-
-        public void Destroy()
-        {
-            loaded = false;
-            Debug.Log("[Ads] interstitial destroyed (" + adUnitId + ")");
+            Print("shown");
+            Raise(false);
         }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : Ad
     {
-        // Plain static field, created on first use (the host may reset it to null between tests).
+        // Plain static field, created on first use (the host resets it to null at each launch).
         private static RewardBasedVideoAd instance;
 
-        private string adUnitId;
-        private bool loaded;
-
-        private RewardBasedVideoAd()
+        private RewardBasedVideoAd() : base("reward video", null)
         {
         }
 
@@ -181,111 +157,49 @@ namespace GoogleMobileAds.Api
         {
             get
             {
-                if (instance == null)
-                {
-                    instance = new RewardBasedVideoAd();
-                }
+                if (instance == null) instance = new RewardBasedVideoAd();
                 return instance;
             }
         }
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
             this.adUnitId = adUnitId;
-            loaded = true;
-            Debug.Log("[Ads] reward video loaded (" + adUnitId + ")");
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
+            Load("loaded");
         }
 
-        public bool IsLoaded()
-        {
-            return loaded;
-        }
+        public bool IsLoaded() { return loaded; }
 
         // Plays the whole video at once: opening, started, rewarded, closed. It is used up until LoadAd again.
         public void Show()
         {
             if (!loaded)
             {
-                Debug.Log("[Ads] reward video not shown: not loaded (" + adUnitId + ")");
+                Print("not shown: not loaded");
                 return;
             }
             loaded = false;
-            Debug.Log("[Ads] reward video shown (" + adUnitId + ")");
-            if (OnAdOpening != null)
-            {
-                OnAdOpening(this, EventArgs.Empty);
-            }
-            if (OnAdStarted != null)
-            {
-                OnAdStarted(this, EventArgs.Empty);
-            }
-            Debug.Log("[Ads] reward video watched to the end: rewarded (" + adUnitId + ")");
-            if (OnAdRewarded != null)
-            {
-                OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
-            }
-            Debug.Log("[Ads] reward video closed (" + adUnitId + ")");
-            if (OnAdClosed != null)
-            {
-                OnAdClosed(this, EventArgs.Empty);
-            }
+            Print("shown");
+            Raise(true);
+            if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
+            Print("watched to the end: rewarded");
+            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+            Print("closed");
+            Raise(false);
         }
     }
 
-    public class NativeExpressAdView
+    public class NativeExpressAdView : Ad
     {
-        private string adUnitId;
-
-        public NativeExpressAdView(string adUnitId, AdSize adSize, AdPosition position)
+        public NativeExpressAdView(string adUnitId, AdSize adSize, AdPosition position) : base("native ad", adUnitId)
         {
-            this.adUnitId = adUnitId;
         }
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
-
-        // Host-only (not in the real SDK): whether the native ad is on screen now.
-        public bool IsShown { get; private set; }
-
-        public void LoadAd(AdRequest request)
-        {
-            Debug.Log("[Ads] native ad loaded (" + adUnitId + ")");
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
-        }
-
-        public void Show()
-        {
-            IsShown = true;
-            Debug.Log("[Ads] native ad shown (" + adUnitId + ")");
-        }
-
-        public void Hide()
-        {
-            IsShown = false;
-            Debug.Log("[Ads] native ad hidden (" + adUnitId + ")");
-        }
-
-        public void Destroy()
-        {
-            IsShown = false;
-            Debug.Log("[Ads] native ad destroyed (" + adUnitId + ")");
-        }
+        public void LoadAd(AdRequest request) { Load("loaded"); }
+        public void Show() { Print("shown"); }
+        public void Hide() { Print("hidden"); }
     }
 }

@@ -2,9 +2,9 @@
 // not rebuilt. Activate() makes the platform Social.Active; Authenticate signs in a local player
 // ("Player", with a blank 96 x 96 image) at once; SignOut signs out. Saved games are kept in memory
 // for as long as the platform lives (callbacks are called at once, Success when signed in);
-// achievements are recorded and printed; the leaderboard and achievement screens only print.
+// achievements are printed; the leaderboard and achievement screens only print.
 // Everything printed goes through Debug.Log with the prefix "[PlayGames]".
-// Only the members that src/ (GPGSMng.cs) uses, plus ReportedProgress for the host.
+// Only the members that src/ (GPGSMng.cs) uses.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -23,7 +23,6 @@ namespace GooglePlayGames
         private PlayGamesClientConfiguration configuration;
         private PlayGamesLocalUser user;
         private SavedGameClient savedGameClient;
-        private Dictionary<string, double> reportedProgress = new Dictionary<string, double>();
 
         private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
         {
@@ -79,12 +78,6 @@ namespace GooglePlayGames
             get { return savedGameClient; }
         }
 
-        // Host-only (not in the real plugin): the last progress reported for each achievement id.
-        public IReadOnlyDictionary<string, double> ReportedProgress
-        {
-            get { return reportedProgress; }
-        }
-
         public void Authenticate(ILocalUser localUser, Action<bool> callback)
         {
             user.SignIn();
@@ -112,7 +105,6 @@ namespace GooglePlayGames
                 }
                 return;
             }
-            reportedProgress[achievementID] = progress;
             Debug.Log("[PlayGames] achievement " + achievementID + " progress " + progress);
             if (callback != null)
             {
