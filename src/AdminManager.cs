@@ -257,7 +257,7 @@ public class AdminManager : MonoBehaviour
     {
         // called to check if a UI component has captured the active touches
         bool? captured = null;
-        captured = EventSystem.current.IsPointerOverGameObject(0);
+        captured = EventSystem.current.IsPointerOverGameObject(0) || EventSystem.current.IsPointerOverGameObject();
         return captured;
     }
 
@@ -416,7 +416,7 @@ public class AdminManager : MonoBehaviour
                 {
                     animationImgRect.DOLocalMoveY(5, playTime * 0.4f).SetEase(Ease.OutQuad).SetDelay(delayTime);
                     animationImgRect.DOLocalRotate(new Vector3(0, 0, -20f), playTime * 0.4f).SetEase(Ease.OutQuad).SetDelay(delayTime).OnComplete(()=> {
-                        animationImgRect.DOLocalMoveY(5, playTime * 0.2f).SetEase(Ease.Linear).SetDelay(playTime * 0.3f);
+                        animationImgRect.DOLocalMoveY(0, playTime * 0.2f).SetEase(Ease.Linear).SetDelay(playTime * 0.3f);
                         animationImgRect.DOLocalRotate(new Vector3(0, 0, 0), playTime * 0.2f).SetEase(Ease.Linear).SetDelay(playTime * 0.3f);
                     });
                 }
@@ -595,6 +595,7 @@ public class AdminManager : MonoBehaviour
         DataBase.StageData curStageData;
         if (!Singleton<DataBase>.GetInstance.StageDataSet.TryGetValue(currentStageKeyInPutField.text, out curStageData))
         {
+            CreateLineManager();
             return;
         }
 

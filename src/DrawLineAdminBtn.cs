@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using DG.Tweening;
 
@@ -82,9 +83,9 @@ public class DrawLineAdminBtn : MonoBehaviour
     public string BtnInfoToString()
     {
         string resultText = null;
-        resultText += this.gameObject.transform.localPosition.x;
+        resultText += this.gameObject.transform.localPosition.x.ToString(CultureInfo.InvariantCulture);
         resultText += ",";
-        resultText += this.gameObject.transform.localPosition.y;
+        resultText += this.gameObject.transform.localPosition.y.ToString(CultureInfo.InvariantCulture);
         resultText += ",";
         resultText += ((int)textPosition).ToString();
         return resultText;

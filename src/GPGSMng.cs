@@ -45,6 +45,7 @@ public class GPGSMng : Singleton<GPGSMng> {
 
     public bool debugText = true;
     private bool endRewardAdShow;
+    private float lastSaveTime;
     public enum AchievementState { LOCK, UNLOCK }
 
     public bool GetRewardVideoReady() {
@@ -124,7 +125,7 @@ public class GPGSMng : Singleton<GPGSMng> {
     public Sprite GetImageGPGS()
     {
         // 로그인 상태일 경우만..
-        if (Social.localUser.authenticated == true)
+        if (Social.localUser.authenticated == true && Social.localUser.image != null)
         {
             Texture2D _img = Social.localUser.image;
             Sprite _img2 = Sprite.Create(_img, new Rect(0, 0, _img.width, _img.height), new Vector2(0.5f, 0.5f));
@@ -145,7 +146,7 @@ public class GPGSMng : Singleton<GPGSMng> {
         return null;
     }
     public void LoadBannerAd() {
-        if (Application.platform == RuntimePlatform.WindowsEditor) {
+        if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer) {
             return;
         }
 
@@ -333,8 +334,9 @@ public class GPGSMng : Singleton<GPGSMng> {
     public void HandleRewardBasedVideoLeftApplication(object sender, EventArgs args) {
         ShowDebugText("Application Exit");
 
-        if (CancelFunc != null) {
+        if (CancelFunc != null && !this.endRewardAdShow) {
             CancelFunc.Invoke();
+            CancelFunc.RemoveAllListeners();
         }
     }
 
@@ -358,7 +360,7 @@ public class GPGSMng : Singleton<GPGSMng> {
     }
 
     public void LoadNativeAd() {
-        if (Application.platform == RuntimePlatform.WindowsEditor) {
+        if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer) {
             return;
         }
 
@@ -392,7 +394,7 @@ public class GPGSMng : Singleton<GPGSMng> {
 
         nativeAd.OnAdLoaded += HandleNativeExpressAdLoaded;
         nativeAd.OnAdFailedToLoad += HandleNativeExpresseAdFailedToLoad;
-        nativeAd.OnAdLoaded += HandleNativeExpressAdOpened;
+        nativeAd.OnAdOpening += HandleNativeExpressAdOpened;
         nativeAd.OnAdClosed += HandleNativeExpressAdClosed;
         nativeAd.OnAdLeavingApplication += HandleNativeExpressAdLeftApplication;
 
@@ -434,7 +436,7 @@ public class GPGSMng : Singleton<GPGSMng> {
     }
 
     public void LoadInterstitialAd() {
-        if (Application.platform == RuntimePlatform.WindowsEditor) {
+        if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer) {
             return;
         }
 
@@ -481,7 +483,7 @@ public class GPGSMng : Singleton<GPGSMng> {
     }
 
     public void ShowInterstitialAd() {
-        if (Application.platform == RuntimePlatform.WindowsEditor) {
+        if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer) {
             return;
         }
 
@@ -586,7 +588,8 @@ public class GPGSMng : Singleton<GPGSMng> {
     // 저장콜백. 여기서 실제로 효력 들어감
     private void OnSavedGameOpenedToSave(SavedGameRequestStatus status, ISavedGameMetadata game) {
         if (status == SavedGameRequestStatus.Success) {
-            SaveGame(game, ConvertStringToByteArray(saveData), System.DateTime.Now.TimeOfDay);
+            SaveGame(game, ConvertStringToByteArray(saveData), game.TotalTimePlayed + TimeSpan.FromSeconds(Time.time - lastSaveTime));
+            lastSaveTime = Time.time;
         }
     }
 
@@ -683,7 +686,7 @@ public class GPGSMng : Singleton<GPGSMng> {
 
     private string ConvertByteArrayToString(byte[] byteArray)
     {
-        return System.Text.Encoding.Default.GetString(byteArray);
+        return System.Text.Encoding.UTF8.GetString(byteArray);
     }
 
     private void ShowDebugText(string text) {

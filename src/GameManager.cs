@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour
                     animationImgRect.DOLocalMoveY(5f, playTime * 0.4f).SetEase(Ease.OutQuad).SetDelay(delayTime);
                     animationImgRect.DOLocalRotate(new Vector3(0f, 0f, -20f), playTime * 0.4f).SetEase(Ease.OutQuad).SetDelay(delayTime).OnComplete(() => 
                     {
-                        animationImgRect.DOLocalMoveY(5f, playTime * 0.2f).SetEase(Ease.InQuad).SetDelay(playTime * 0.3f);
+                        animationImgRect.DOLocalMoveY(0f, playTime * 0.2f).SetEase(Ease.InQuad).SetDelay(playTime * 0.3f);
                         animationImgRect.DOLocalRotate(new Vector3(0f, 0f, 0f), playTime * 0.2f).SetEase(Ease.InQuad).SetDelay(playTime * 0.3f);
                     });
                 }
@@ -691,7 +691,7 @@ public class GameManager : MonoBehaviour
     {
         bool b = false;
 		int pointerId = 0;
-        b = UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(pointerId);
+        b = UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(pointerId) || UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
 
         return b;
     }
@@ -740,7 +740,7 @@ public class GameManager : MonoBehaviour
         Vector3 sumVector = Vector3.zero;
         int settingNum = 0;
 
-        for(int i = 0; i < this.savedVectorSet.Length; i++)
+        for(int i = 0; i < this.currentVector; i++)
         {
             sumVector += this.savedVectorSet[i];
             settingNum += 1;
@@ -756,7 +756,7 @@ public class GameManager : MonoBehaviour
 
     private void SaveVector(Vector3 velocity)
     {
-        if (this.currentVector < this.savedVectorSet.Length - 2)
+        if (this.currentVector < this.savedVectorSet.Length)
         {
             this.savedVectorSet[this.currentVector] = velocity;
             this.currentVector += 1;

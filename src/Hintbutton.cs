@@ -68,6 +68,7 @@ public class HintButton : MonoBehaviour {
         hintButton.onClick.RemoveAllListeners();
         int coinCount = Singleton<DataBase>.GetInstance.Coin;
         bubbleImg.color = new Color(1f, 1f, 1f, 1f);
+        hintButton.gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
 
         if (coinCount == 0)
         {

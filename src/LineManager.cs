@@ -1,5 +1,6 @@
 using DigitalRuby.FastLineRenderer;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LineManager : MonoBehaviour
@@ -84,7 +85,7 @@ public class LineManager : MonoBehaviour
         Destroy(drawBtnSet[buttonNum].gameObject);
 
         drawBtnSet.Remove(drawBtnSet[buttonNum]);
-        linePositionSet.Remove(linePositionSet[buttonNum]);
+        linePositionSet.RemoveAt(buttonNum);
         currentButtonNum--;
 
         for (int i = 0; i < drawBtnSet.Count; i++)
@@ -172,9 +173,9 @@ public class LineManager : MonoBehaviour
     {
         string allBtnString = null;
 
-        allBtnString += LineColor.r + ",";
-        allBtnString += LineColor.g + ",";
-        allBtnString += LineColor.b;
+        allBtnString += LineColor.r.ToString(CultureInfo.InvariantCulture) + ",";
+        allBtnString += LineColor.g.ToString(CultureInfo.InvariantCulture) + ",";
+        allBtnString += LineColor.b.ToString(CultureInfo.InvariantCulture);
 
         for (int i = 0; i < drawBtnSet.Count; i++)
         {

@@ -56,6 +56,7 @@ public class ShowRewarFairy : MonoBehaviour  {
 
     private void AnimationEnd()
     {
+        isAnimationStart = false;
         Singleton<DataBase>.GetInstance.RewardShowTimeReset();
         AnimationReset();
 

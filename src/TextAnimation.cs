@@ -40,12 +40,12 @@ public class TextAnimation : MonoBehaviour
 
     void LoadingAniStart() {
         img_L.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5);
-        img_I.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.2f);
-        img_N.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.4f);
-        img_E.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.6f);
-        img_A.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6);
-        img_R.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6.2f);
-        img_T.DOAnchorPosY(img_L.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6.4f).OnComplete(delegate () {
+        img_I.DOAnchorPosY(img_I.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.2f);
+        img_N.DOAnchorPosY(img_N.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.4f);
+        img_E.DOAnchorPosY(img_E.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(5.6f);
+        img_A.DOAnchorPosY(img_A.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6);
+        img_R.DOAnchorPosY(img_R.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6.2f);
+        img_T.DOAnchorPosY(img_T.anchoredPosition.y + 5, 0.5f).SetEase(Ease.OutQuad).SetLoops(2, LoopType.Yoyo).SetDelay(6.4f).OnComplete(delegate () {
             LoadingAniStart();
         });
     }

@@ -84,6 +84,10 @@ public class AdminTests
         Assert.Equal("3|0,1,2|1|1|Roof|지붕|Крыша", string.Join("|", fields.Select(f => Host.Find(f).GetComponent<UnityEngine.UI.InputField>().text)));
         Assert.Equal(2, Engine.Objects.Count(go => go.name == "LineSetting(Clone)"));
 
+        // a key that is not there leaves one new line to draw on
+        Play.More("type KeyInput 9999\nclick LoadButton\nwait 0.1\ntapat 10 10");
+        Assert.Equal("10,10#1 Right", Dots(Lines.Single()));
+
         string taps = "tapat 40 30\nwait 3\ntapat 0 10\nwait 3\ntapat 20 -10\nwait 3\n";
         Play.Run("Game", "wait 6\n" + taps + taps + "wait 3", data: data);
         Assert.True(PlayerPrefs.HasKey("1001"));

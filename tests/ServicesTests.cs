@@ -3,6 +3,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using LineArtPlayer;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -105,6 +108,10 @@ public class ServicesTests
         Assert.Contains("GetNameGPGS -> Player", start);
         Assert.Equal(96, Gpgs.GetImageGPGS().texture.width);
         Assert.Contains("[PlayGames] saved game GameDB written", Play.More(Finish + "wait 1"));
+        TimeSpan played = TimeSpan.MaxValue;
+        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution("GameDB", DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, (status, game) => played = game.TotalTimePlayed);
+        Assert.InRange(played.TotalSeconds, 3, Time.time);
 
         Db.Coin = 0;
         PlayerPrefs.DeleteKey("1001");

@@ -219,7 +219,7 @@ namespace GooglePlayGames
                 game.TotalTimePlayed = updateForMetadata.UpdatedPlayedTime.Value;
             }
             game.Data = (byte[])updatedBinaryData.Clone();
-            Debug.Log("[PlayGames] saved game " + game.Filename + " written (" + game.Data.Length + " bytes)");
+            Debug.Log("[PlayGames] saved game " + game.Filename + " written (" + game.Data.Length + " bytes, played " + game.TotalTimePlayed + ")");
             callback(SavedGameRequestStatus.Success, game);
         }
 

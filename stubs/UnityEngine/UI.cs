@@ -86,6 +86,7 @@ namespace UnityEngine.EventSystems
 
         // UI is pressed with the player's click, never through a touch
         public bool IsPointerOverGameObject(int pointerId) { return false; }
+        public bool IsPointerOverGameObject() { return false; }
     }
 }
 
