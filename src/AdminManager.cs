@@ -49,7 +49,7 @@ public class AdminManager : MonoBehaviour
         panGesture = new DigitalRubyShared.PanGestureRecognizer();
         panGesture.MinimumNumberOfTouchesToTrack = 1;
         panGesture.MaximumNumberOfTouchesToTrack = 2;
-        panGesture.StateUpdated += Fan_Updated;
+        panGesture.StateUpdated += Pan_Updated;
         DigitalRubyShared.FingersScript.Instance.AddGesture(panGesture);
 
         tapGesture = new DigitalRubyShared.TapGestureRecognizer();
@@ -261,7 +261,7 @@ public class AdminManager : MonoBehaviour
         return captured;
     }
 
-    private void Fan_Updated(DigitalRubyShared.GestureRecognizer gesture)
+    private void Pan_Updated(DigitalRubyShared.GestureRecognizer gesture)
     {
         if (scaleGesture.State == DigitalRubyShared.GestureRecognizerState.Executing || panGesture.State == DigitalRubyShared.GestureRecognizerState.Executing)
         {

@@ -83,7 +83,7 @@ public class GameManager : MonoBehaviour
         this.panGesture.MinimumNumberOfTouchesToTrack = 1; //1손가락 제스쳐로 인식
         this.panGesture.MaximumNumberOfTouchesToTrack = 2; //2손가락 제스쳐로 인식
         this.panGesture.ThresholdUnits = 0.1f;
-        this.panGesture.StateUpdated += Fan_Updated;
+        this.panGesture.StateUpdated += Pan_Updated;
         FingersScript.Instance.AddGesture(panGesture);
 
 
@@ -697,7 +697,7 @@ public class GameManager : MonoBehaviour
     }
 
 
-    private void Fan_Updated(DigitalRubyShared.GestureRecognizer gesture)
+    private void Pan_Updated(DigitalRubyShared.GestureRecognizer gesture)
     {
         if(this.gameClearPanel.gameObject.activeSelf) return;
 
