@@ -276,7 +276,7 @@ public class DataBase : Singleton<DataBase>
     }
 
     /// <summary> 스테이지 진행도 0~1 (클리어 = 1) </summary>
-    public float GetStageProgrees(string stage)
+    public float GetStageProgress(string stage)
     {
         if (PlayerPrefs.HasKey(stage)) return 1f;
 

@@ -33,11 +33,11 @@ public class DrawLineManager : MonoBehaviour
         ClearButtonNum = 0;
         ResetLine(_color);
     }
-    public void CreateButton(Vector2 crateBtnPosition, int addButtonNumber)
+    public void CreateButton(Vector2 createBtnPosition, int addButtonNumber)
     {
         Transform btn = Instantiate(gameManager.DrawLineBtnObj, gameManager.BtnParentTransform).transform;
         btn.localScale = Vector2.one;
-        btn.position = new Vector3(crateBtnPosition.x, crateBtnPosition.y, 0);
+        btn.position = new Vector3(createBtnPosition.x, createBtnPosition.y, 0);
         if (addButtonNumber == 0)
         {
             drawBtnSet.Add(btn.GetComponent<DrawLineBtn>());

@@ -393,7 +393,7 @@ public class GPGSMng : Singleton<GPGSMng> {
         this.adRequest = builder.Build();
 
         nativeAd.OnAdLoaded += HandleNativeExpressAdLoaded;
-        nativeAd.OnAdFailedToLoad += HandleNativeExpresseAdFailedToLoad;
+        nativeAd.OnAdFailedToLoad += HandleNativeExpressAdFailedToLoad;
         nativeAd.OnAdOpening += HandleNativeExpressAdOpened;
         nativeAd.OnAdClosed += HandleNativeExpressAdClosed;
         nativeAd.OnAdLeavingApplication += HandleNativeExpressAdLeftApplication;
@@ -419,7 +419,7 @@ public class GPGSMng : Singleton<GPGSMng> {
         ShowDebugText("HandleNativeExpressAdAdLoaded event received");
     }
 
-    public void HandleNativeExpresseAdFailedToLoad(object sender, AdFailedToLoadEventArgs args) {
+    public void HandleNativeExpressAdFailedToLoad(object sender, AdFailedToLoadEventArgs args) {
         ShowDebugText("HandleNativeExpressAdFailedToReceiveAd event received with message: " + args.Message);
     }
 
@@ -648,8 +648,8 @@ public class GPGSMng : Singleton<GPGSMng> {
     //-------------
     private void LoadGameData(ISavedGameMetadata game)
     {
-        ISavedGameClient savageGameClient = PlayGamesPlatform.Instance.SavedGame;
-        savageGameClient.ReadBinaryData(game, OnSavedGameDataRead);
+        ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+        savedGameClient.ReadBinaryData(game, OnSavedGameDataRead);
     }
 
     //-------------

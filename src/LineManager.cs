@@ -50,11 +50,11 @@ public class LineManager : MonoBehaviour
     }
 
     
-    public void CreateButton(Vector2 crateBtnPosition, int addButtonNumber)
+    public void CreateButton(Vector2 createBtnPosition, int addButtonNumber)
     {
         Transform newBtn = Instantiate(adminManager.DrawLineBtnObj, adminManager.BtnParentTransform).transform;
         newBtn.localScale = Vector2.one;
-        newBtn.position = new Vector3(crateBtnPosition.x, crateBtnPosition.y , 0);
+        newBtn.position = new Vector3(createBtnPosition.x, createBtnPosition.y , 0);
 
         if (addButtonNumber == 0)
         {

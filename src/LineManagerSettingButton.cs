@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class LineManagerSettingButton : MonoBehaviour
 {
-    private AdminManager adminManger;
+    private AdminManager adminManager;
     private LineManager lineManager;
 
     [SerializeField]
@@ -21,7 +21,7 @@ public class LineManagerSettingButton : MonoBehaviour
 
     public void LineManagerSetting(AdminManager _adminManager, LineManager _lineManager)
     {
-        adminManger = _adminManager;
+        adminManager = _adminManager;
         lineManager = _lineManager;
 
         bgImg.color = lineManager.LineColor;
@@ -66,11 +66,11 @@ public class LineManagerSettingButton : MonoBehaviour
 
     public void SelectMyLineManager()
     {
-        adminManger.ChangeSelectedLineManager(lineManager);
+        adminManager.ChangeSelectedLineManager(lineManager);
     }
     public void RemoveLineManager()
     {
-        if (adminManger.RemoveLineManager(lineManager))
+        if (adminManager.RemoveLineManager(lineManager))
         {
             lineManager.RemoveManager();
             Destroy(gameObject);

@@ -65,7 +65,7 @@ public class StageButton : MonoBehaviour
             return;
         }
 
-        progressImg.fillAmount = DataBase.GetInstance.GetStageProgrees(stageKey.ToString());
+        progressImg.fillAmount = DataBase.GetInstance.GetStageProgress(stageKey.ToString());
 
         // 진행도가 1이면 done
         if (progressImg.fillAmount == 1 || DataBase.GetInstance.isTestMode) 

@@ -136,10 +136,10 @@ public class GameTests
     public void ProgressIsTheDrawnFractionOfAllSegmentsAndOneWhenCleared()
     {
         Play.Run("Game", "wait 3\ntapat 55 30\ntapat 58 15\ntapat -20 5\nwait 0.5", Later());
-        Assert.Equal(3f / 7f, DataBase.GetInstance.GetStageProgrees("1001"), 4);
-        Assert.Equal(0f, DataBase.GetInstance.GetStageProgrees("1002"));
+        Assert.Equal(3f / 7f, DataBase.GetInstance.GetStageProgress("1001"), 4);
+        Assert.Equal(0f, DataBase.GetInstance.GetStageProgress("1002"));
         Play.More("tapat 48 10\nwait 1.5\ntapat 0 -5\ntapat 20 5\ntapat 40 -10\nwait 0.5");
-        Assert.Equal(1f, DataBase.GetInstance.GetStageProgrees("1001"));
+        Assert.Equal(1f, DataBase.GetInstance.GetStageProgress("1001"));
     }
 
     [Fact]
