@@ -25,10 +25,10 @@ public class DrawLineManager : MonoBehaviour
         {
             gameManager = _gameManager;
         }
-        GameObject _draw = Instantiate(gameManager.LineRendererObj, gameManager.LineParentTransform);
-        _draw.transform.localPosition = Vector3.zero;
-        _draw.transform.localScale = Vector3.one;
-        lineRenderer = _draw.GetComponent<FastLineRenderer>();
+        GameObject lineObj = Instantiate(gameManager.LineRendererObj, gameManager.LineParentTransform);
+        lineObj.transform.localPosition = Vector3.zero;
+        lineObj.transform.localScale = Vector3.one;
+        lineRenderer = lineObj.GetComponent<FastLineRenderer>();
 
         ClearButtonNum = 0;
         ResetLine(_color);

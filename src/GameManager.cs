@@ -465,20 +465,20 @@ public class GameManager : MonoBehaviour
     //다음 갈 포인트로 카메라를 이동시킴(힌트에서 사용)
     private void MoveCameraToNextPoint()
     {
-        Vector3 currentBtnPosition;
-        bool noMoreMove = false;
+        Vector3 nextBtnPosition;
+        bool canMove = false;
 
-        if (this.selectedLineManager.GetNextButtonPosition(out currentBtnPosition))
+        if (this.selectedLineManager.GetNextButtonPosition(out nextBtnPosition))
         {
-            noMoreMove = true;
+            canMove = true;
         }
         else
         {
             this.ChangeSelectedLineManager();
-            if (this.selectedLineManager.GetNextButtonPosition(out currentBtnPosition)) noMoreMove = true;
+            if (this.selectedLineManager.GetNextButtonPosition(out nextBtnPosition)) canMove = true;
         }
 
-        if (noMoreMove) StartCoroutine(hintAnimationRoutine(currentBtnPosition));
+        if (canMove) StartCoroutine(hintAnimationRoutine(nextBtnPosition));
     }
 
     IEnumerator hintAnimationRoutine(Vector3 nextButtonPosition)
@@ -501,20 +501,20 @@ public class GameManager : MonoBehaviour
 
     private void MoveCameraToNextPointForTutorial()
     {
-        Vector3 currentBtnPosition;
-        bool noMoreMove = false;
+        Vector3 nextBtnPosition;
+        bool canMove = false;
 
-        if (this.selectedLineManager.GetNextButtonPosition(out currentBtnPosition))
+        if (this.selectedLineManager.GetNextButtonPosition(out nextBtnPosition))
         {
-            noMoreMove = true;
+            canMove = true;
         }
         else
         {
             this.ChangeSelectedLineManager();
-            if (this.selectedLineManager.GetNextButtonPosition(out currentBtnPosition)) noMoreMove = true;
+            if (this.selectedLineManager.GetNextButtonPosition(out nextBtnPosition)) canMove = true;
         }
 
-        if (noMoreMove) StartCoroutine(TutorialAnimationRoutine(currentBtnPosition));
+        if (canMove) StartCoroutine(TutorialAnimationRoutine(nextBtnPosition));
     }
 
     IEnumerator TutorialAnimationRoutine(Vector3 nextButtonPosition)
@@ -537,11 +537,11 @@ public class GameManager : MonoBehaviour
 
     private void MoveCameraToCurrentPoint(float delayTime)
     {
-        bool noMoreMove = true;
+        bool canMove = true;
 
-        if (!touchScreen) noMoreMove = ChangeSelectedLineManager();
+        if (!touchScreen) canMove = ChangeSelectedLineManager();
 
-        if (noMoreMove)
+        if (canMove)
         {
             Vector3 currentBtnPosition = this.selectedLineManager.GetCurrentButtonPosition();
             MoveCameraPosition(currentBtnPosition, .5f, delayTime, maxZoomInSize);
@@ -820,10 +820,10 @@ public class GameManager : MonoBehaviour
     {
         Singleton<SoundManager>.GetInstance.ButtonClick();
 
-        string curNum;
-        if(this.GoNextStage(out curNum))
+        string nextStageNum;
+        if(this.GoNextStage(out nextStageNum))
         {
-            Singleton<DataBase>.GetInstance.currentStage = curNum;
+            Singleton<DataBase>.GetInstance.currentStage = nextStageNum;
             UIOnOffAnimation(false, true, DataBase.Scene.Game);
 
             ShowAd(false);
