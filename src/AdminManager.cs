@@ -256,9 +256,7 @@ public class AdminManager : MonoBehaviour
     private static bool? CaptureGestureHandler(GameObject obj)
     {
         // called to check if a UI component has captured the active touches
-        bool? captured = null;
-        captured = EventSystem.current.IsPointerOverGameObject(0) || EventSystem.current.IsPointerOverGameObject();
-        return captured;
+        return EventSystem.current.IsPointerOverGameObject(0) || EventSystem.current.IsPointerOverGameObject();
     }
 
     private void Pan_Updated(DigitalRubyShared.GestureRecognizer gesture)
@@ -279,7 +277,7 @@ public class AdminManager : MonoBehaviour
         }
         else if (scaleGesture.State == DigitalRubyShared.GestureRecognizerState.Executing)
         {
-            Vector3 oldWorldPos = Camera.main.ScreenToWorldPoint((Vector3)startZoomPos);
+            Vector3 oldWorldPos = Camera.main.ScreenToWorldPoint(startZoomPos);
             mainCamera.orthographicSize *= (1.0f / scaleGesture.ScaleMultiplier);
             if (mainCamera.orthographicSize > maxZoomOutSize)
             {
@@ -289,7 +287,7 @@ public class AdminManager : MonoBehaviour
             {
                 mainCamera.orthographicSize = maxZoomInSize;
             }
-            Vector3 newWorldPos = Camera.main.ScreenToWorldPoint((Vector3)startZoomPos);
+            Vector3 newWorldPos = Camera.main.ScreenToWorldPoint(startZoomPos);
             Vector3 delta = oldWorldPos - newWorldPos;
             mainCamera.transform.position = mainCamera.transform.position + delta;
             SizeSetting();
@@ -400,16 +398,16 @@ public class AdminManager : MonoBehaviour
         #endregion
       
         #region 오브젝트 이동 설정
-        if (input_animationDir.text != 0.ToString())
+        if (input_animationDir.text != "0")
         {
             float delayTime = animationStartNum * 0.1f;
             float playTime = (animationSprSet.Length - animationStartNum) * 0.1f;
 
-            if (input_animationDir.text == 1.ToString())
+            if (input_animationDir.text == "1")
             {
                 animationImgRect.DOLocalMoveX(190, playTime).SetEase(Ease.Linear).SetDelay(delayTime);
             }
-            else if (input_animationDir.text == 2.ToString())
+            else if (input_animationDir.text == "2")
             {
                 animationImgRect.DOLocalMoveX(-190, playTime).SetEase(Ease.Linear).SetDelay(delayTime);
                 if (Singleton<DataBase>.GetInstance.currentStage == "1001")
@@ -421,11 +419,11 @@ public class AdminManager : MonoBehaviour
                     });
                 }
             }
-            else if (input_animationDir.text == 3.ToString())
+            else if (input_animationDir.text == "3")
             {
                 animationImgRect.DOLocalMoveY(-160, playTime).SetEase(Ease.Linear).SetDelay(delayTime);
             }
-            else if (input_animationDir.text == 4.ToString())
+            else if (input_animationDir.text == "4")
             {
                 animationImgRect.DOLocalMoveY(160, playTime).SetEase(Ease.Linear).SetDelay(delayTime);
             }
@@ -576,15 +574,13 @@ public class AdminManager : MonoBehaviour
         #region 라인 설정
         for (int i = 0; i < lineManagerSet.Count; i++)
         {
-            string LineElmName = "line" + i.ToString();
-            string lineInfo = string.Empty;
-            lineInfo += lineManagerSet[i].GetAllLineInfo();
-            newStageElm.SetAttribute(LineElmName, lineInfo);
+            string lineElmName = "line" + i.ToString();
+            newStageElm.SetAttribute(lineElmName, lineManagerSet[i].GetAllLineInfo());
         }
         #endregion
 
         elmRoot.AppendChild(newStageElm);
-        string destination = string.Format(Application.dataPath + "/Resources/Xml/stageInfo.xml");
+        string destination = Application.dataPath + "/Resources/Xml/stageInfo.xml";
         xmlDoc.Save(destination);
     }
     
@@ -599,14 +595,13 @@ public class AdminManager : MonoBehaviour
             return;
         }
 
-        string stageName = currentStageKeyInPutField.text;
         for (int i = 0; i < curStageData.lineDataSet.Length; i++)
         {
             CreateLineManager(curStageData.lineDataSet[i].lineColor);
             for (int j = 0; j < curStageData.lineDataSet[i].linePosition.Length; j++)
             {
                 CreateButton(new Vector2(curStageData.lineDataSet[i].linePosition[j].x, curStageData.lineDataSet[i].linePosition[j].y));
-                selectedLineManager.ButtonTextPositionSetting(selectedLineManager.DrawBtnSet.Count, (DrawLineAdminBtn.TEXTPOSITION)(int)curStageData.lineDataSet[i].linePosition[j].z);
+                selectedLineManager.ButtonTextPositionSetting(selectedLineManager.DrawBtnSet.Count, (DrawLineAdminBtn.TEXTPOSITION)curStageData.lineDataSet[i].linePosition[j].z);
             }
         }
 

@@ -14,9 +14,9 @@ public class FrameCount : MonoBehaviour
 
         GUIStyle style = new GUIStyle();
 
-        Rect rect = new Rect(0, 0, w, (int)((h * 2) / 100));
+        Rect rect = new Rect(0, 0, w, (h * 2) / 100);
         style.alignment = TextAnchor.UpperLeft;
-        style.fontSize = (int)((h * 2) / 100);
+        style.fontSize = (h * 2) / 100;
         style.normal.textColor = Color.red;
 
         float msec = delta_time * 1000.0f;

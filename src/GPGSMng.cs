@@ -127,10 +127,8 @@ public class GPGSMng : Singleton<GPGSMng> {
         // 로그인 상태일 경우만..
         if (Social.localUser.authenticated == true && Social.localUser.image != null)
         {
-            Texture2D _img = Social.localUser.image;
-            Sprite _img2 = Sprite.Create(_img, new Rect(0, 0, _img.width, _img.height), new Vector2(0.5f, 0.5f));
-
-            return _img2;
+            Texture2D image = Social.localUser.image;
+            return Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
         }
 
         return null;
@@ -562,7 +560,6 @@ public class GPGSMng : Singleton<GPGSMng> {
             return;
         }
         
-        saveData = null;
         saveData = DataBase.GetInstance.GameDataToString();
 
         OpenSavedGame("GameDB", true);

@@ -689,11 +689,7 @@ public class GameManager : MonoBehaviour
 
     private static bool? CaptureGestureHandler(GameObject obj)
     {
-        bool b = false;
-		int pointerId = 0;
-        b = UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(pointerId) || UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
-
-        return b;
+        return EventSystem.current.IsPointerOverGameObject(0) || EventSystem.current.IsPointerOverGameObject();
     }
 
 
@@ -920,15 +916,13 @@ public class GameManager : MonoBehaviour
 
         if(!Singleton<DataBase>.GetInstance.StageDataSet.TryGetValue(Singleton<DataBase>.GetInstance.currentStage, out this.curStageData)) return;   
         
-        string currentStage = Singleton<DataBase>.GetInstance.currentStage.ToString();
-
         for(int i = 0; i < this.curStageData.lineDataSet.Length; i++)
         {
             this.CreateLineManager(this.curStageData.lineDataSet[i].lineColor);
             for (int j = 0; j < this.curStageData.lineDataSet[i].linePosition.Length; j ++)
             {
                 this.CreateButton(new Vector2(this.curStageData.lineDataSet[i].linePosition[j].x, this.curStageData.lineDataSet[i].linePosition[j].y));
-                this.selectedLineManager.ButtonTextPositionSetting(this.selectedLineManager.DrawBtnSet.Count, (DrawLineBtn.TEXTPOSITION)(int)this.curStageData.lineDataSet[i].linePosition[j].z);
+                this.selectedLineManager.ButtonTextPositionSetting(this.selectedLineManager.DrawBtnSet.Count, (DrawLineBtn.TEXTPOSITION)this.curStageData.lineDataSet[i].linePosition[j].z);
             }
             this.lineManagerSet[i].ActiveNextButton();
         }

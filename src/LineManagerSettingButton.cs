@@ -78,7 +78,7 @@ public class LineManagerSettingButton : MonoBehaviour
     }
     public void ChangeColorLineManager()
     {
-        Color newColor = new Color();
+        Color newColor;
 
         string newColorString = "#" + changeColorInputField.text;
         if (ColorUtility.TryParseHtmlString(newColorString, out newColor))
