@@ -82,19 +82,19 @@ public class AdminManager : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.D))
         {
-            ButtonPositionSetting(0);
+            ButtonPositionSetting((int)DrawLineAdminBtn.TEXTPOSITION.Right);
         }
         if (Input.GetKeyDown(KeyCode.A))
         {
-            ButtonPositionSetting(1);
+            ButtonPositionSetting((int)DrawLineAdminBtn.TEXTPOSITION.Left);
         }
         if (Input.GetKeyDown(KeyCode.S))
         {
-            ButtonPositionSetting(3);
+            ButtonPositionSetting((int)DrawLineAdminBtn.TEXTPOSITION.Down);
         }
         if (Input.GetKeyDown(KeyCode.W))
         {
-            ButtonPositionSetting(2);
+            ButtonPositionSetting((int)DrawLineAdminBtn.TEXTPOSITION.Up);
         }
     }
 
@@ -606,13 +606,13 @@ public class AdminManager : MonoBehaviour
         }
 
         bgImageSpriteRenderer.sprite = Resources.Load("Pictures/" + curStageData.imageName, typeof(Sprite)) as Sprite;
-        input_kr.text = curStageData.NameLanguageSet[1];
-        input_en.text = curStageData.NameLanguageSet[0];
-        input_ja.text = curStageData.NameLanguageSet[2];
-        input_de.text = curStageData.NameLanguageSet[3];
-        input_es.text = curStageData.NameLanguageSet[5];
-        input_fr.text = curStageData.NameLanguageSet[4];
-        input_ru.text = curStageData.NameLanguageSet[6];
+        input_kr.text = curStageData.NameLanguageSet[(int)DataBase.Language.kr];
+        input_en.text = curStageData.NameLanguageSet[(int)DataBase.Language.en];
+        input_ja.text = curStageData.NameLanguageSet[(int)DataBase.Language.ja];
+        input_de.text = curStageData.NameLanguageSet[(int)DataBase.Language.de];
+        input_es.text = curStageData.NameLanguageSet[(int)DataBase.Language.es];
+        input_fr.text = curStageData.NameLanguageSet[(int)DataBase.Language.fr];
+        input_ru.text = curStageData.NameLanguageSet[(int)DataBase.Language.ru];
 
         #region 애니메이션 설정 정보 받아와서 설정
         
