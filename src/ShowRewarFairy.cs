@@ -21,8 +21,8 @@ public class ShowRewarFairy : MonoBehaviour  {
     [SerializeField]
     private HintButton hintButton;                      // 코인버튼 스크립트
 
-    private Coroutine AnimationCoroutine;                // 코루틴 2             // 게임 종료여부에 따른 조건 달성시까지 Delay
-    private Coroutine SpriteAnimationRoutine;           // 코루틴 3             // 요정 연출 Sprite 교체
+    private Coroutine AnimationCoroutine;                // 게임 종료여부에 따른 조건 달성시까지 Delay
+    private Coroutine SpriteAnimationRoutine;           // 요정 연출 Sprite 교체
 
     private bool isAnimationStart;
 
@@ -41,7 +41,7 @@ public class ShowRewarFairy : MonoBehaviour  {
             StopCoroutine(AnimationCoroutine);
             AnimationCoroutine = null;
         }
-        AnimationCoroutine = StartCoroutine(AnimationStartTimeCount());         // 코루틴 2 실행
+        AnimationCoroutine = StartCoroutine(AnimationStartTimeCount());
     }
 
 
@@ -211,7 +211,7 @@ public class ShowRewarFairy : MonoBehaviour  {
     }
 
 
-    // 코루틴 3 : 요정 애니메이션 스프라이트 변경
+    // 요정 애니메이션 스프라이트 변경
     private IEnumerator AnimationSpriteChange()
     {
         while (true)
@@ -225,7 +225,7 @@ public class ShowRewarFairy : MonoBehaviour  {
     }
 
 
-    // 코루틴 2 : 광고 보기 버튼 활성화 조건 call back 함수
+    // 광고 보기 버튼 활성화 조건 call back 함수
     private IEnumerator AnimationStartTimeCount()
     {
         while (Singleton<DataBase>.GetInstance.currentRewardTime < Singleton<DataBase>.GetInstance.RewardShowTime)

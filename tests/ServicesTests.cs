@@ -1,4 +1,4 @@
-// Tests of coins, hints, the reward fairy, ads and the Play Games services as the player drives them (issue 5);
+// Tests of coins, hints, the reward fairy, ads and the Play Games services as the player drives them;
 // then the rules they rest on (coin spent only when there is one, reward and cancel callbacks, ad count, cloud string).
 using System;
 using System.IO;
